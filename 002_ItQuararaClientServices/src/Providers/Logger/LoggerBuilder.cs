@@ -21,7 +21,7 @@ public sealed class LoggerBuilder : ILoggerBuilder
         _path = path;
         _serilog = new LoggerConfiguration()
             .MinimumLevel.Verbose()
-            .WriteTo.File(path, outputTemplate: Template, rollingInterval: RollingInterval.Day, shared: true)
+            .WriteTo.File(path, outputTemplate: Template, rollingInterval: RollingInterval.Day)
             .CreateLogger();
     }
 
