@@ -267,6 +267,9 @@ public class ApiClient : IApiClient
                 Logger.Verbose("Empty call ended");
             }
 
+            // Disposing the response frees its connection, also when its body is never read.
+            using var sentResponse = responseMessage;
+
             // Any 2xx is success, for example 204 No Content, and the body is then never read.
             if ((int)responseMessage.StatusCode >= 200 && (int)responseMessage.StatusCode < 300)
             {
@@ -309,7 +312,6 @@ public class ApiClient : IApiClient
 
         try
         {
-            HttpResponseMessage responseMessage;
             using (var request = requestConfig.CreateRequest())
             {
                 if (content != null) // Only add content if body present
@@ -318,7 +320,7 @@ public class ApiClient : IApiClient
                 }
 
                 Logger.Verbose("Making call with response");
-                responseMessage = await _httpClient.SendAsync(request, cancellationToken);
+                using var responseMessage = await _httpClient.SendAsync(request, cancellationToken);
 
                 Logger.Verbose("Call with response ended. Reading content.");
                 // The body stream is read before the status is checked so both branches can
