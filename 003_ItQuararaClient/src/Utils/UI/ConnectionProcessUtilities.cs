@@ -49,9 +49,9 @@ internal static class ConnectionProcessUtilities
 
         foreach (var matchingProcess in matchingProcesses)
         {
-            // GetProcessById throws if the process exited between the search and this call.
-            var process = System.Diagnostics.Process.GetProcessById((int)matchingProcess.Pid);
-            if (process.HasExited)
+            // Null when the process exited between the search and this call: it needs no ending.
+            using var process = GetRunningProcess(matchingProcess.Pid);
+            if (process == null || process.HasExited)
                 continue;
             
             Logger.Warning($"Trying to terminate the process with pid {matchingProcess.Pid}", nameof(ShouldKeepWorkingEvenIfConnectionIsOpen));
@@ -71,6 +71,18 @@ internal static class ConnectionProcessUtilities
         }
 
         return true;
+    }
+
+    private static System.Diagnostics.Process? GetRunningProcess(uint pid)
+    {
+        try
+        {
+            return System.Diagnostics.Process.GetProcessById((int)pid);
+        }
+        catch (ArgumentException)
+        {
+            return null;
+        }
     }
 
     private static Window? GetCurrentWindow()
