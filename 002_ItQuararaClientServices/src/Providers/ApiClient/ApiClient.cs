@@ -70,7 +70,7 @@ public class ApiClient : IApiClient
         _httpClient.BaseAddress = new Uri(baseUrl);
         // Zero or a negative value disables the timeout entirely; for example 0 gives
         // InfiniteTimeSpan, while 45 gives a 45 second limit.
-        _httpClient.Timeout = timeoutInSeconds <= 0 ? Timeout.InfiniteTimeSpan : TimeSpan.FromSeconds((double)timeoutInSeconds);
+        _httpClient.Timeout = timeoutInSeconds <= 0 ? Timeout.InfiniteTimeSpan : TimeSpan.FromSeconds(timeoutInSeconds);
     }
 
     /// <inheritdoc />
@@ -173,8 +173,7 @@ public class ApiClient : IApiClient
     public async Task<ApiResponse<List<Realm>>> GetRealmsAsync()
     {
         Logger.Info($"Getting realms from API");
-        var response = await SendRequestAsync<List<Realm>>(RequestGetRealms);
-        return response;
+        return await SendRequestAsync<List<Realm>>(RequestGetRealms);
     }
 
     public async Task<ApiResponse<DeviceData>> GetDevicesAsync(string realmId)
