@@ -19,7 +19,7 @@ namespace It.Quarara.Client.Dialogs
 		/// Stays Dismissed unless a button sets it, so closing the window by its title bar or
 		/// Alt+F4 reads as a cancel.
 		/// </summary>
-		public CloseDialogResult Result { get; private set; } = Dialogs.CloseDialogResult.Dismissed;
+		public CloseDialogResult Result { get; private set; } = CloseDialogResult.Dismissed;
 
 		public CloseConfirmationDialog(bool vpnActive)
 		{
@@ -50,19 +50,19 @@ namespace It.Quarara.Client.Dialogs
 
 		private void ButtonMinimizeToTray_OnClick(object sender, RoutedEventArgs e)
 		{
-			Result = Dialogs.CloseDialogResult.MinimizeToTray;
+			Result = CloseDialogResult.MinimizeToTray;
 			Close();
 		}
 
 		private void ButtonClose_OnClick(object sender, RoutedEventArgs e)
 		{
-			Result = Dialogs.CloseDialogResult.Close;
+			Result = CloseDialogResult.Close;
 			Close();
 		}
 
 		private void ButtonDismiss_OnClick(object sender, RoutedEventArgs e)
 		{
-			Result = Dialogs.CloseDialogResult.Dismissed;
+			Result = CloseDialogResult.Dismissed;
 			Close();
 		}
 	}

@@ -39,8 +39,8 @@ internal static class ConnectionProcessUtilities
                 "If you continue, the current connection will be terminated." + Environment.NewLine +
                 "Do you want to proceed?",
                 "VPN connection found",
-                Services.Interfaces.QuararaBoxButton.YesNo,
-                Services.Interfaces.QuararaBoxImage.Warning) != Services.Interfaces.QuararaBoxResult.Yes)
+                QuararaBoxButton.YesNo,
+                QuararaBoxImage.Warning) != QuararaBoxResult.Yes)
         {
             Logger.Warning("The user chose not to terminate the active OpenVPN instances. Aborting current operation", nameof(ShouldKeepWorkingEvenIfConnectionIsOpen));
 
@@ -64,7 +64,7 @@ internal static class ConnectionProcessUtilities
             
             Logger.Error($"Failed to terminate the process with pid {matchingProcess.Pid} after timeout", nameof(ShouldKeepWorkingEvenIfConnectionIsOpen));
             ServicesProvider.DialogsService.Show(GetCurrentWindow(), "Failed to disconnect already running VPN connections", "Error",
-                Services.Interfaces.QuararaBoxButton.OK, Services.Interfaces.QuararaBoxImage.Error);
+                QuararaBoxButton.OK, QuararaBoxImage.Error);
             // After a failed kill the error is shown and the remaining processes are not
             // attempted, yet the caller still proceeds.
             return true;
@@ -73,11 +73,11 @@ internal static class ConnectionProcessUtilities
         return true;
     }
 
-    private static System.Diagnostics.Process? GetRunningProcess(uint pid)
+    private static Process? GetRunningProcess(uint pid)
     {
         try
         {
-            return System.Diagnostics.Process.GetProcessById((int)pid);
+            return Process.GetProcessById((int)pid);
         }
         catch (ArgumentException)
         {

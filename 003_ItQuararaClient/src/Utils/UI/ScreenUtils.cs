@@ -49,7 +49,7 @@ internal static class ScreenUtils
 
             // Blocks on .Result; if this runs on the UI thread the delegate runs inline, otherwise
             // the UI thread must be free to run it.
-            var applied = MainThreadRunner.Run(() =>
+            return MainThreadRunner.Run(() =>
             {
                 if (!windowConfig.IsWindowVisibleOnAnyScreen())
                 {
@@ -64,7 +64,6 @@ internal static class ScreenUtils
                 window.WindowState = windowConfig.WindowState;
                 return true;
             }).Result;
-            return applied;
         }
         catch (Exception e)
         {
@@ -127,10 +126,10 @@ internal static class ScreenUtils
         var cacheContent = File.ReadAllText(Constants.ScreensFilePath);
         // A file holding just "null" deserializes to null and is treated as an empty cache;
         // malformed JSON throws to the caller.
-        var credentialsCache = JsonConvert.DeserializeObject<ScreenCacheModel>(cacheContent);
+        var screenCache = JsonConvert.DeserializeObject<ScreenCacheModel>(cacheContent);
         
-        if(credentialsCache is not null)
-            return credentialsCache;
+        if(screenCache is not null)
+            return screenCache;
 
         Logger.Warning("Could not read screen cache file", nameof(LoadCacheFromDisk));
         return new ScreenCacheModel();
